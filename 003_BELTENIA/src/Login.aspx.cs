@@ -1,0 +1,20 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace BELTENIA
+{
+    public partial class Login : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (BELTENIA.Utility.Valid_Tool.CheckLoginState())
+            {
+                Response.Redirect("~/index.aspx");
+            }
+
+
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace BELTENIA
+{
+    public partial class QuestionManagement : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (BELTENIA.Utility.Valid_Tool.CheckLoginState())
+            {
+                if (!BELTENIA.Utility.Valid_Tool.CheckAccessPermission(System.IO.Path.GetFileName(Request.PhysicalPath)))
+                {
+                    ScriptManager.RegisterClientScriptBlock(this, this.GetType(), "js", "alert('您沒有觀看此頁面的權限 !');" +
+                        "location.href = 'index.aspx';", true);
+                    return;
+                }
+            }
+            else
+            {
+                Response.Redirect("~/index.aspx");
+            }
+        }
+    }
+}
