@@ -75,7 +75,7 @@ namespace BELTENIA.api
                 SID = _context.Session["SID"].ToString()
             };
 
-            System.Data.DataTable DT = DB_Tool.Select_DataTable(sql: sql,param: sqlParam);
+            System.Data.DataTable DT = DB_Tool.Select_DataTable(sql, sqlParam);
 
             System.Data.DataRow DR = DT.Rows[0];
 
@@ -195,7 +195,7 @@ namespace BELTENIA.api
             };
 
 
-            return DB_Tool.Select_Single<string>(sql: sql, param: sqlParam);
+            return DB_Tool.Select_Single<string>(sql, sqlParam);
         }
 
 

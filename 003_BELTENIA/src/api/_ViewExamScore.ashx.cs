@@ -83,7 +83,7 @@ namespace BELTENIA.api
                 SID = _context.Session["SID"].ToString()
             };
 
-            DataTable DT = DB_Tool.Select_DataTable(sql:sql, param: sqlParam);
+            DataTable DT = DB_Tool.Select_DataTable(sql, sqlParam);
 
             return JsonConvert.SerializeObject(new { Success = true, Msg = String.Empty, Data = DT }, Formatting.Indented);
             

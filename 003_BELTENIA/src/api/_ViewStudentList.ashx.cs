@@ -121,7 +121,7 @@ namespace BELTENIA.api
                 Acct = Acct
             };
 
-            System.Data.DataTable DT = DB_Tool.Select_DataTable(sql: sql, param: sqlParam);
+            System.Data.DataTable DT = DB_Tool.Select_DataTable(sql, sqlParam);
 
             System.Data.DataRow DR = DT.Rows[0];
 

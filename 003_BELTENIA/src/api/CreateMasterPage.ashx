@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="CreateMasterPage.ashx.cs" Class="BELTENIA.api.CreateMasterPage" %>

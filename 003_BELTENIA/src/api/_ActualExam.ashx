@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="_ActualExam.ashx.cs" Class="BELTENIA.api._ActualExam" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="_QuestionBankManagement.ashx.cs" Class="BELTENIA.api._QuestionBankManagement" %>

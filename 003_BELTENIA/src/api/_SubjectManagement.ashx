@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="_SubjectManagement.ashx.cs" Class="BELTENIA.api._SubjectManagement" %>

@@ -1,0 +1,52 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+
+namespace BELTENIA.Tests
+{
+    /// <summary>
+    /// 一位使用者的瀏覽器: 對執行中的網站 (scripts/test.sh 所啟動) 送出請求並保留 Cookie。
+    /// </summary>
+    public class Site
+    {
+        public static readonly string Url = Environment.GetEnvironmentVariable("BELTENIA_URL") ?? "http://127.0.0.1:8080/";
+
+        private readonly HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false }) { BaseAddress = new Uri(Url) };
+
+        /// <summary>以表單 (名稱, 值, 名稱, 值 …) 呼叫 api，回傳 JSON</summary>
+        public JToken Post(string path, params object[] form)
+        {
+            var fields = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i < form.Length; i += 2)
+            {
+                fields.Add(new KeyValuePair<string, string>((string)form[i], Convert.ToString(form[i + 1])));
+            }
+            var response = http.PostAsync(path, new FormUrlEncodedContent(fields)).Result;
+            return JToken.Parse(response.Content.ReadAsStringAsync().Result);
+        }
+
+        public HttpResponseMessage Get(string path)
+        {
+            return http.GetAsync(path).Result;
+        }
+
+        public JToken Login(string Acct, string Pwd, int UserType)
+        {
+            return Post("api/_Login.ashx?Method=LoginCheck", "Acct", Acct, "Pwd", Pwd, "UserType", UserType);
+        }
+
+        public static Site Teacher()
+        {
+            var site = new Site();
+            site.Login("teacher", "teacher", 1);
+            return site;
+        }
+
+        public static string NewName(string prefix)
+        {
+            return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+    }
+}
