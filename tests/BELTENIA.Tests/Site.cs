@@ -44,6 +44,21 @@ namespace BELTENIA.Tests
             return site;
         }
 
+        /// <summary>由老師新增一位學生，回傳其帳號 (密碼與帳號相同)</summary>
+        public static string NewStudent()
+        {
+            string acct = NewName("stu");
+            Teacher().Post("api/_CreateStudent.ashx?Method=AddStudent", "Acct", acct, "Pwd", acct, "Name", "學生" + acct, "Department", 1);
+            return acct;
+        }
+
+        public static Site Student(string acct)
+        {
+            var site = new Site();
+            site.Login(acct, acct, 2);
+            return site;
+        }
+
         public static string NewName(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
