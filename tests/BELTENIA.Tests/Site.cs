@@ -1,6 +1,7 @@
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 
@@ -57,6 +58,44 @@ namespace BELTENIA.Tests
             var site = new Site();
             site.Login(acct, acct, 2);
             return site;
+        }
+
+        /// <summary>老師查出學生編號</summary>
+        public int StudentId(string acct)
+        {
+            return (int)Post("api/_ExamGroupManagement.ashx?Method=GetStuList")["Data"].Single(r => (string)r["帳號"] == acct)["學生編號"];
+        }
+
+        /// <summary>老師新增一個科目，回傳科目代碼</summary>
+        public int NewSubject()
+        {
+            string name = NewName("科目");
+            Post("api/_SubjectManagement.ashx?Method=CreateSubject", "SubjectName", name);
+            return (int)Post("api/_SubjectManagement.ashx?Method=GetDataList")["Data"].Single(r => (string)r["科目名稱"] == name)["科目代碼"];
+        }
+
+        /// <summary>老師新增一題，回傳題目編號</summary>
+        public int NewQuestion(int SubjectId, int Level, string Ans)
+        {
+            string question = NewName("題目");
+            Post("api/_QuestionManagement.ashx?Method=CreateQuestion", "Question", question, "Ans", Ans, "Level", Level, "SubjectId", SubjectId);
+            return (int)Post("api/_QuestionManagement.ashx?Method=GetDataList")["Data"].Single(r => (string)r["問題"] == question)["題目編號"];
+        }
+
+        /// <summary>老師新增一個題庫，回傳題庫編號 (失敗時回傳 ErrMsg 於 error)</summary>
+        public int NewBank(int SubjectId, int Level, int QuestionCount, out string error)
+        {
+            string name = NewName("題庫");
+            error = (string)Post("api/_QuestionBankManagement.ashx?Method=CreateQuestionBank", "QuestionBankName", name, "SubjectId", SubjectId, "Level", Level, "TestTime", 30, "QuestionCount", QuestionCount)["ErrMsg"];
+            var row = Post("api/_QuestionBankManagement.ashx?Method=GetDataList")["Data"].SingleOrDefault(r => (string)r["題庫名稱"] == name);
+            return row == null ? -1 : (int)row["題庫編號"];
+        }
+
+        /// <summary>老師新增一個測驗，回傳測驗編號</summary>
+        public int NewExam(int QBId, int ExamTypeId, string StuIds)
+        {
+            Post("api/_ExamGroupManagement.ashx?Method=CreateExam", "QBId", QBId, "ExamTypeId", ExamTypeId, "StuIds", StuIds);
+            return (int)Post("api/_ExamGroupManagement.ashx?Method=GetExamList")["Data"].Last(r => (int)r["題庫編號"] == QBId)["測驗編號"];
         }
 
         public static string NewName(string prefix)

@@ -49,9 +49,9 @@ function showTable(id, rows, pick) {
     });
 }
 
-// 把資料列放進下拉選單
-function fillSelect(id, rows, valueKey, textKey) {
-    $(id).innerHTML = '';
+// 把資料列放進下拉選單；有 blank 時，第一個選項是值為空的 blank
+function fillSelect(id, rows, valueKey, textKey, blank) {
+    $(id).innerHTML = blank ? '<option value="">' + blank + '</option>' : '';
     rows.forEach(function (row) {
         var option = document.createElement('option');
         option.value = row[valueKey];
