@@ -60,4 +60,13 @@ function fillSelect(id, rows, valueKey, textKey, blank) {
     });
 }
 
+// 測驗成績頁: 列出 GetExamScoreList 的測驗記錄，點選一筆就以 ShowExamResultDetail 顯示每題的結果
+function showScores(api) {
+    callApi(api + 'GetExamScoreList', {}, function (r) {
+        showTable('list', r.Data, function (row) {
+            callApi(api + 'ShowExamResultDetail', { ExamRecordId: row['測驗記錄編號'] }, function (d) { showTable('detail', d.data); });
+        });
+    });
+}
+
 document.addEventListener('DOMContentLoaded', function () { if ($('menu')) buildMenu(); });
