@@ -15,6 +15,8 @@ namespace BELTENIA
                 {
                     ScriptManager.RegisterClientScriptBlock(this, this.GetType(), "js", "alert('您沒有觀看此頁面的權限 !');" +
                         "location.href = 'index.aspx';", true);
+                    //只送出上面的提示，不送出頁面內容
+                    foreach (Control c in form1.Controls) if (!(c is ScriptManager)) c.Visible = false;
                     return;
                 }
             }

@@ -35,12 +35,34 @@ namespace BELTENIA.Tests
         [Fact]
         public void WrongRoleGetsThePermissionAlert()
         {
-            string studentPage = Site.Student(Site.NewStudent()).Get("TeacherDefault.aspx").Content.ReadAsStringAsync().Result;
+            var student = Site.Student(Site.NewStudent());
+            string studentPage = student.Get("TeacherDefault.aspx").Content.ReadAsStringAsync().Result;
             string teacherPage = Site.Teacher().Get("TeacherDefault.aspx").Content.ReadAsStringAsync().Result;
 
             Assert.Contains("alert('您沒有觀看此頁面的權限 !');location.href = 'index.aspx';", studentPage);
+            Assert.DoesNotContain("老師您好", studentPage);
+            Assert.DoesNotContain("_CreateStudent.ashx", student.Get("CreateStudent.aspx").Content.ReadAsStringAsync().Result);
             Assert.DoesNotContain("您沒有觀看此頁面的權限", teacherPage);
-            Assert.Contains("教師首頁", teacherPage);
+            Assert.Contains("老師您好", teacherPage);
+        }
+
+        [Fact]
+        public void StudentIsRefusedByTeacherHandlers()
+        {
+            var student = Site.Student(Site.NewStudent());
+            string acct = Site.NewName("stu");
+
+            Assert.Equal("logout", (string)student.Post("api/_CreateStudent.ashx?Method=AddStudent", "Acct", acct, "Pwd", "pw", "Name", "x", "Department", 1)["msgTxt"]);
+            Assert.Equal("logout", (string)student.Post("api/_ExamGroupManagement.ashx?Method=CreateExam", "QBId", 1, "ExamTypeId", 1, "StuIds", "1")["ErrMsg"]);
+            foreach (string api in new[] { "_ExamGroupManagement.ashx?Method=GetStuList", "_QuestionManagement.ashx?Method=GetDataList", "_QuestionBankManagement.ashx?Method=GetDataList" })
+            {
+                Assert.Equal("logout", (string)student.Post("api/" + api)["ErrMsg"]);
+            }
+            foreach (string api in new[] { "_ViewStudentList.ashx?Method=GetStuList", "_SubjectManagement.ashx?Method=GetDataList", "_TeacherViewStudentExamScore.ashx?Method=GetExamScoreList" })
+            {
+                Assert.Equal("logout", (string)student.Post("api/" + api)["Msg"]);
+            }
+            Assert.False((bool)new Site().Login(acct, "pw", 2)["IsSuccess"]);
         }
 
         [Fact]

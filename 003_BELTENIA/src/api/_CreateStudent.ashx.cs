@@ -30,8 +30,8 @@ namespace BELTENIA.api
 
             var jsonTxt = string.Empty;
 
-            //確保已經登入的狀態下才會執行動作
-            if (!Valid_Tool.CheckLoginState())
+            //確保已經登入、且有此頁面權限 (老師) 的狀態下才會執行動作
+            if (!Valid_Tool.CheckLoginState() || !Valid_Tool.CheckAccessPermission("CreateStudent.aspx"))
             {
                 jsonTxt = JsonConvert.SerializeObject(new { status = false, msgTxt = "logout", obj = string.Empty }, Formatting.Indented);
                 Response.Write(jsonTxt);

@@ -24,7 +24,7 @@ namespace BELTENIA.api
             Response.ContentType = "application/json";
             string strJson = string.Empty;
 
-            if (Valid_Tool.CheckLoginState() == false)
+            if (Valid_Tool.CheckLoginState() == false || Valid_Tool.CheckAccessPermission("ExamGroupManagement.aspx") == false)
             {
                 strJson = JsonConvert.SerializeObject(new { IsSuccess = false, ErrMsg = "logout", Data = string.Empty }, Formatting.Indented);
                 Response.Write(strJson);

@@ -28,7 +28,7 @@ namespace BELTENIA.api
 
             string ResultJsonString = string.Empty;
 
-            if (Valid_Tool.CheckLoginState() == false)
+            if (Valid_Tool.CheckLoginState() == false || Valid_Tool.CheckAccessPermission("TeacherViewStudentExamScore.aspx") == false)
             {
                 ResultJsonString = JsonConvert.SerializeObject(new { Success = false, Msg = "logout", Data = string.Empty }, Formatting.Indented);
 

@@ -30,7 +30,7 @@ namespace BELTENIA.api
 
             string ResultJsonString = string.Empty;
 
-            if (Valid_Tool.CheckLoginState() == false)
+            if (Valid_Tool.CheckLoginState() == false || Valid_Tool.CheckAccessPermission("ViewStudentList.aspx") == false)
             {
                 ResultJsonString = JsonConvert.SerializeObject(new { Success = false, Msg = "logout", Data = string.Empty }, Formatting.Indented);
 
