@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Web;
 
 namespace BELTENIA.Utility
@@ -58,6 +59,36 @@ namespace BELTENIA.Utility
                 return false;
             }
             return AccessPermissionMapping[CurrentPageName].Contains(UserType);
+        }
+
+        /// <summary>
+        /// 產生要存入 account.Pwd 的密碼雜湊 (隨機 salt + PBKDF2)，格式為 salt:雜湊
+        /// </summary>
+        public static string HashPwd(string Pwd)
+        {
+            byte[] Salt = new byte[16];
+            using (RandomNumberGenerator Rng = RandomNumberGenerator.Create())
+            {
+                Rng.GetBytes(Salt);
+            }
+            return Convert.ToBase64String(Salt) + ":" + HashPwd(Pwd, Salt);
+        }
+
+        /// <summary>
+        /// 檢查輸入的密碼是否與 account.Pwd 中的密碼雜湊相符
+        /// </summary>
+        public static bool CheckPwd(string Pwd, string PwdHash)
+        {
+            string[] SaltAndHash = PwdHash.Split(':');
+            return HashPwd(Pwd, Convert.FromBase64String(SaltAndHash[0])) == SaltAndHash[1];
+        }
+
+        private static string HashPwd(string Pwd, byte[] Salt)
+        {
+            using (Rfc2898DeriveBytes Pbkdf2 = new Rfc2898DeriveBytes(Pwd, Salt, 100000, HashAlgorithmName.SHA256))
+            {
+                return Convert.ToBase64String(Pbkdf2.GetBytes(32));
+            }
         }
 
 

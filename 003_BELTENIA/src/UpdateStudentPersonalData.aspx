@@ -13,7 +13,7 @@
         <h2>更新學生個人資料</h2>
         <p>姓名 <input id="Name" /></p>
         <p>科系 <select id="DepartmentId"></select></p>
-        <p>密碼 <input id="Pwd" /></p>
+        <p>密碼 <input id="Pwd" placeholder="不更改請留空" /></p>
         <button type="button" onclick="save()">儲存</button>
         <pre id="Msg"></pre>
         <script>
@@ -23,7 +23,6 @@
                 callApi(api + 'GetStuData', {}, function (d) {
                     $('Name').value = d.Data.Name;
                     $('DepartmentId').value = d.Data.DepartmentId;
-                    $('Pwd').value = d.Data.Pwd;
                 });
             });
 

@@ -15,7 +15,7 @@
         <h3>編輯學生 <span id="Acct"></span></h3>
         <p>姓名 <input id="Name" /></p>
         <p>科系 <select id="DepartmentId"></select></p>
-        <p>密碼 <input id="Pwd" /></p>
+        <p>密碼 <input id="Pwd" placeholder="不更改請留空" /></p>
         <button type="button" onclick="save()">儲存</button>
         <pre id="Msg"></pre>
         <script>
@@ -31,7 +31,7 @@
                 callApi(api + 'GetStuData', { Acct: row['學生帳號'] }, function (r) {
                     $('Name').value = r.Data.Name;
                     $('DepartmentId').value = r.Data.DepartmentId;
-                    $('Pwd').value = r.Data.Pwd;
+                    $('Pwd').value = '';
                 });
             }
 

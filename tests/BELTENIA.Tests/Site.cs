@@ -1,3 +1,4 @@
+using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -96,6 +97,18 @@ namespace BELTENIA.Tests
         {
             Post("api/_ExamGroupManagement.ashx?Method=CreateExam", "QBId", QBId, "ExamTypeId", ExamTypeId, "StuIds", StuIds);
             return (int)Post("api/_ExamGroupManagement.ashx?Method=GetExamList")["Data"].Last(r => (int)r["題庫編號"] == QBId)["測驗編號"];
+        }
+
+        /// <summary>資料庫中此帳號的 account.Pwd</summary>
+        public static string StoredPwd(string Acct)
+        {
+            using (var conn = new MySqlConnection("Server=127.0.0.1;Database=beltenia;Uid=beltenia;Pwd=beltenia;SslMode=None"))
+            using (var cmd = new MySqlCommand("SELECT Pwd FROM account WHERE Acct = @Acct", conn))
+            {
+                conn.Open();
+                cmd.Parameters.AddWithValue("@Acct", Acct);
+                return (string)cmd.ExecuteScalar();
+            }
         }
 
         public static string NewName(string prefix)

@@ -94,6 +94,8 @@ namespace BELTENIA.Tests
             var data = student.Post(Own + "GetStuData")["Data"];
             Assert.Equal("新名字", (string)data["Name"]);
             Assert.Equal(3, (int)data["DepartmentId"]);
+            Assert.Null(data["Pwd"]);
+            Assert.NotEqual("newpw", Site.StoredPwd(acct));
             Assert.True((bool)new Site().Login(acct, "newpw", 2)["IsSuccess"]);
         }
     }

@@ -17,6 +17,7 @@ namespace BELTENIA.Tests
             var answer = Site.Teacher().Post(CreateStudent + "AddStudent", "Acct", acct, "Pwd", "pw", "Name", "王小明", "Department", 1);
 
             Assert.True((bool)answer["status"]);
+            Assert.NotEqual("pw", Site.StoredPwd(acct));
             var login = new Site().Login(acct, "pw", 2);
             Assert.True((bool)login["IsSuccess"]);
             Assert.Equal("StudentDefault.aspx", (string)login["Data"]);
@@ -34,8 +35,14 @@ namespace BELTENIA.Tests
             var row = teacher.Post(StudentList + "GetStuList")["Data"].Single(r => (string)r["學生帳號"] == acct);
             Assert.Equal("陳大文", (string)row["學生姓名"]);
             Assert.Equal("電機工程系", (string)row["科系名稱"]);
-            Assert.Equal("newpw", (string)row["學生登入密碼"]);
-            Assert.Equal(2, (int)teacher.Post(StudentList + "GetStuData", "Acct", acct)["Data"]["DepartmentId"]);
+            Assert.Null(row["學生登入密碼"]);
+            var data = teacher.Post(StudentList + "GetStuData", "Acct", acct)["Data"];
+            Assert.Equal(2, (int)data["DepartmentId"]);
+            Assert.Null(data["Pwd"]);
+            Assert.NotEqual("newpw", Site.StoredPwd(acct));
+            Assert.True((bool)new Site().Login(acct, "newpw", 2)["IsSuccess"]);
+
+            Assert.True((bool)teacher.Post(StudentList + "UpdatePersonalData", "Acct", acct, "Name", "陳大文", "DepartmentId", 3, "Pwd", "")["Success"]);
             Assert.True((bool)new Site().Login(acct, "newpw", 2)["IsSuccess"]);
         }
 
@@ -58,7 +65,7 @@ namespace BELTENIA.Tests
             string empty = (string)teacher.Post(CreateStudent + "AddStudent", "Acct", "", "Pwd", "", "Name", "", "Department", 1)["msgTxt"];
             Assert.Equal("帳號未填\n密碼未填\n姓名未填\n", empty);
             Assert.Equal("帳號已存在", (string)teacher.Post(CreateStudent + "AddStudent", "Acct", "teacher", "Pwd", "x", "Name", "x", "Department", 1)["msgTxt"]);
-            Assert.Equal("姓名未填\n密碼未填\n", (string)teacher.Post(StudentList + "UpdatePersonalData", "Acct", Site.NewStudent(), "Name", "", "DepartmentId", 1, "Pwd", "")["Msg"]);
+            Assert.Equal("姓名未填\n", (string)teacher.Post(StudentList + "UpdatePersonalData", "Acct", Site.NewStudent(), "Name", "", "DepartmentId", 1, "Pwd", "")["Msg"]);
 
             string name = Site.NewName("科目");
             teacher.Post(Subject + "CreateSubject", "SubjectName", name);

@@ -2,7 +2,7 @@
 CREATE TABLE account (
     id INT AUTO_INCREMENT PRIMARY KEY,
     Acct VARCHAR(50) NOT NULL,
-    Pwd VARCHAR(50) NOT NULL,
+    Pwd VARCHAR(100) NOT NULL,
     UserType INT NOT NULL
 );
 
@@ -74,4 +74,5 @@ CREATE TABLE exam_record (
 INSERT INTO question_level_id_map (id, Descript) VALUES (1, '簡單'), (2, '普通'), (3, '困難');
 INSERT INTO examtype_id_map (id, Descript) VALUES (1, '練習測驗'), (2, '一次性測驗');
 INSERT INTO department (id, DepartmentName) VALUES (1, '資訊工程系'), (2, '電機工程系'), (3, '企業管理系');
-INSERT INTO account (Acct, Pwd, UserType) VALUES ('teacher', 'teacher', 1);
+-- 預設的老師帳號 teacher，密碼 teacher (Pwd 存的是密碼雜湊 salt:雜湊，由 Valid_Tool.HashPwd 產生)
+INSERT INTO account (Acct, Pwd, UserType) VALUES ('teacher', '/yatIr46bPenPTrnfjptDw==:b21qcUo0dPm8Oy3YKRTm+GdDWnV/e+MwYvSkOhykLOU=', 1);

@@ -39,18 +39,18 @@ namespace BELTENIA.api
 
             string ErrMsg = string.Empty;
 
-            string strSql = @"select * from account where Acct = @Acct and Pwd = @Pwd and UserType = @UserType";
+            string strSql = @"select * from account where Acct = @Acct and UserType = @UserType";
 
             var p = new
             {
                 Acct = Acct,
-                Pwd = Pwd,
                 UserType = UserType
             };
 
             DTO.account a = DB_Tool.Select_Single<DTO.account>(strSql, p);
 
-            if (a == null)
+            //密碼以雜湊存放，取出帳號後再比對密碼
+            if (a == null || Valid_Tool.CheckPwd(Pwd, a.Pwd) == false)
             {
                 string strErrJason = JsonConvert.SerializeObject(new { IsSuccess = false, ErrMsg = "帳密錯誤", Data = string.Empty }, Formatting.Indented);
                 return strErrJason;

@@ -60,8 +60,7 @@ namespace BELTENIA.api
             string sql = @"
             SELECT 
                 student_info.Name,
-                student_info.DepartmentId,
-                account.Pwd
+                student_info.DepartmentId
             FROM
                 student_info
                     LEFT JOIN
@@ -99,19 +98,13 @@ namespace BELTENIA.api
         /// 檢查輸入的資料，有沒有沒填或不符合語法規範的地方
         /// </summary>
         /// <param name="Name">學生姓名</param>
-        /// <param name="Pwd">登入密碼</param>
-        private string CheckInputData(string Name, string Pwd)
+        private string CheckInputData(string Name)
         {
             string Result = string.Empty;
 
             if (Name == string.Empty)
             {
                 Result += "姓名未填\n";
-            }
-
-            if (Pwd == string.Empty)
-            {
-                Result += "密碼未填\n";
             }
 
             return Result;
@@ -132,7 +125,7 @@ namespace BELTENIA.api
 
 
             string CheckInputResult = string.Empty;
-            CheckInputResult = CheckInputData(Name, Pwd);
+            CheckInputResult = CheckInputData(Name);
             if (CheckInputResult != "")
             {
                 return JsonConvert.SerializeObject(new { Success = false, Msg = CheckInputResult, Data = string.Empty }, Formatting.Indented);
@@ -160,11 +153,17 @@ namespace BELTENIA.api
             }
 
 
+            //密碼未填時，不更改登入密碼
+            if (Pwd == string.Empty)
+            {
+                return JsonConvert.SerializeObject(new { Success = true, Msg = string.Empty, Data = string.Empty }, Formatting.Indented);
+            }
+
             sql = @"update account set Pwd = @Pwd where Acct = @Acct and UserType = 2";
 
             var pwdParam = new
             {
-                Pwd = Pwd,
+                Pwd = Valid_Tool.HashPwd(Pwd),
                 Acct = Acct,
 
             };

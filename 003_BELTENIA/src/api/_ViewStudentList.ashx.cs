@@ -76,8 +76,7 @@ namespace BELTENIA.api
                 student_info.id AS 學生編號,
                 student_info.Acct AS 學生帳號,
                 student_info.Name AS 學生姓名,
-                department.DepartmentName AS 科系名稱,
-                account.Pwd AS 學生登入密碼
+                department.DepartmentName AS 科系名稱
             FROM
                 student_info
                     LEFT JOIN
@@ -107,7 +106,7 @@ namespace BELTENIA.api
 
             string sql = @"
             SELECT 
-                Name, DepartmentId, account.Pwd
+                Name, DepartmentId
             FROM
                 student_info
                     LEFT JOIN
@@ -136,19 +135,13 @@ namespace BELTENIA.api
         /// 檢查輸入的資料，有沒有沒填或不符合語法規範的地方
         /// </summary>
         /// <param name="Name">學生姓名</param>
-        /// <param name="Pwd">登入密碼</param>
-        private string CheckInputData(string Name, string Pwd)
+        private string CheckInputData(string Name)
         {
             string Result = string.Empty;
 
             if (Name == string.Empty)
             {
                 Result += "姓名未填\n";
-            }
-
-            if (Pwd == string.Empty)
-            {
-                Result += "密碼未填\n";
             }
 
             return Result;
@@ -169,7 +162,7 @@ namespace BELTENIA.api
 
 
             string CheckInputResult = string.Empty;
-            CheckInputResult = CheckInputData(Name, Pwd);
+            CheckInputResult = CheckInputData(Name);
             if (CheckInputResult != "")
             {
                 return JsonConvert.SerializeObject(new { Success = false, Msg = CheckInputResult, Data = string.Empty }, Formatting.Indented);
@@ -197,11 +190,17 @@ namespace BELTENIA.api
             }
 
 
+            //密碼未填時，不更改登入密碼
+            if (Pwd == string.Empty)
+            {
+                return JsonConvert.SerializeObject(new { Success = true, Msg = string.Empty, Data = string.Empty }, Formatting.Indented);
+            }
+
             sql = @"update account set Pwd = @Pwd where Acct = @Acct and UserType = 2";
 
             var pwdParam = new
             {
-                Pwd = Pwd,
+                Pwd = Valid_Tool.HashPwd(Pwd),
                 Acct = Acct ,
 
             };
