@@ -53,6 +53,25 @@ namespace BELTENIA.Tests
         }
 
         [Fact]
+        public void EveryQuestionOfTheExamIsScored()
+        {
+            string stuId = teacher.StudentId(acct).ToString();
+            int chosen = teacher.NewExam(bank, 1, stuId);
+            int blank = teacher.NewExam(bank, 1, stuId);
+            int outside = teacher.NewQuestion(teacher.NewSubject(), 1, "C");
+            var student = Site.Student(acct);
+
+            string pairs = new JArray(new JObject { ["QId"] = qids[0], ["UserAns"] = "A" }, new JObject { ["QId"] = outside, ["UserAns"] = "C" }).ToString();
+            Assert.True((bool)student.Post(Exam + "SubminExam", "ExamId", chosen, "Pairs", pairs)["status"]);
+            Assert.True((bool)student.Post(Exam + "SubminExam", "ExamId", blank, "Pairs", "[]")["status"]);
+            Assert.Equal("不合法的存取\n", (string)student.Post(Exam + "SubminExam", "ExamId", 999999, "Pairs", pairs)["msgTxt"]);
+
+            var records = student.Post(Score + "GetExamScoreList")["Data"];
+            Assert.Equal(50, (int)records.Single(r => (int)r["測驗編號"] == chosen)["總分"]);
+            Assert.Equal(0, (int)records.Single(r => (int)r["測驗編號"] == blank)["總分"]);
+        }
+
+        [Fact]
         public void OnlyOwnExamsAreListedAndAOneTimeExamGoesOnceTaken()
         {
             string stuId = teacher.StudentId(acct).ToString();

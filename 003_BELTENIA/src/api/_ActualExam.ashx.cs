@@ -163,25 +163,34 @@ namespace BELTENIA.api
             string pairs = string.IsNullOrWhiteSpace(Request.Form["Pairs"]) ? string.Empty : Request.Form["Pairs"].ToString();
             string errorMsg = string.Empty;
 
-            //剛測驗作答訊息
-            var counHelper = JsonConvert.DeserializeObject<List<Pairs>>(pairs);
+            errorMsg = CheckInputData(ExamId);
+            if (errorMsg != "")
+            {
+                return JsonConvert.SerializeObject(new { status = false, msgTxt = errorMsg, obj = string.Empty }, Formatting.Indented);
+            }
 
-            //取得學生作答的題目編號
-            var pids = counHelper.Select(x => x.QId).ToList();
+            //剛測驗作答訊息
+            var counHelper = JsonConvert.DeserializeObject<List<Pairs>>(pairs) ?? new List<Pairs>();
+
+            //取得此測驗的所有題目編號 (成績以測驗的每一題計算，不是只算有作答的題目)
+            var pids = DB_Tool.Select_Single<string>(@"
+            SELECT QuestionIds FROM question_banks
+            where id = (SELECT QuestionBankId FROM exams where exams.id = @ExamId);
+            ", new { ExamId = ExamId }).Split(',').ToList();
 
             //取得試題
             var questions = DB_Tool.Select_List<questions>("SELECT * FROM questions where id IN @qidList", new { qidList = pids });
 
-            //比對每題的作答是否正確
-            var examResults = questions.Join(counHelper,
+            //比對每題的作答是否正確 (沒有作答的題目算答錯)
+            var examResults = questions.GroupJoin(counHelper,
                 q => q.id,
                 p => p.QId,
-                (q, p) => new ExamResult
+                (q, ps) => new ExamResult
                 {
                     QId = q.id,
                     correctAns = q.Ans,
-                    userAns = p.UserAns,
-                    IsRight = p.UserAns == q.Ans ? 1 : 0
+                    userAns = ps.Select(p => p.UserAns).FirstOrDefault(),
+                    IsRight = ps.Select(p => p.UserAns).FirstOrDefault() == q.Ans ? 1 : 0
                 }
             ).ToList();
 
