@@ -65,6 +65,9 @@ namespace BELTENIA.Tests
 
             Assert.Equal(-1, teacher.NewBank(subject, 1, 2, out string error));
             Assert.Equal("系統中此條件題目數量不足\n", error);
+            Assert.Equal(-1, teacher.NewBank(subject, 3, 0, out error));
+            Assert.Equal("題目數量需大於0\n", error);
+            Assert.Equal("題目數量需大於0\n", (string)teacher.Post(Bank + "UpdateQuestionBank", "QuestionBankId", 1, "QuestionBankName", "x", "SubjectId", subject, "Level", 1, "TestTime", 30)["ErrMsg"]);
             Assert.Equal("題庫名稱未填\n", (string)teacher.Post(Bank + "CreateQuestionBank", "QuestionBankName", "", "SubjectId", subject, "Level", 1, "TestTime", 30, "QuestionCount", 1)["ErrMsg"]);
         }
 

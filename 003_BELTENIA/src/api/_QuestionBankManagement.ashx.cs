@@ -162,6 +162,11 @@ namespace BELTENIA.api
                 ErrMsg += "題庫名稱未填\n";
             }
 
+            if (QuestionCount < 1)
+            {
+                ErrMsg += "題目數量需大於0\n";
+            }
+
             if (IsQuestionCountEnough(SubjectId, Level, QuestionCount) == false)
             {
                 ErrMsg += "系統中此條件題目數量不足\n";
