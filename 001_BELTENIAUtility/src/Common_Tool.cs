@@ -54,9 +54,15 @@ namespace BELTENIA.Utility
         public static string ShowExamResultDetail()
         {
             int ExamRecordId = string.IsNullOrWhiteSpace(HttpContext.Current.Request.Form["ExamRecordId"]) ? -1 : Convert.ToInt32(HttpContext.Current.Request.Form["ExamRecordId"]);
+            //學生 (UserType 2) 只能看自己的測驗記錄，老師可以看所有的
+            int SID = Convert.ToInt32(HttpContext.Current.Session["UserType"]) == 2 ? Convert.ToInt32(HttpContext.Current.Session["SID"]) : -1;
             string Json = string.Empty;
             //1. 用 ExamRecordId 找出 ExamResult
-            string ExamResultJson = DB_Tool.Select_Single<string>(@"SELECT ExamResult FROM exam_record where id = @ExamRecordId", new { ExamRecordId = ExamRecordId });
+            string ExamResultJson = DB_Tool.Select_Single<string>(@"SELECT ExamResult FROM exam_record where id = @ExamRecordId and (@SID = -1 or StuId = @SID)", new { ExamRecordId = ExamRecordId, SID = SID });
+            if (ExamResultJson == null)
+            {
+                return JsonConvert.SerializeObject(new { valid = false, message = "查無此測驗記錄", data = string.Empty }, Formatting.Indented);
+            }
             List<ExamResult> ExamResultList = JsonConvert.DeserializeObject<List<ExamResult>>(ExamResultJson);
 
             //2. 取得所有 Question ID

@@ -50,6 +50,7 @@ namespace BELTENIA.Tests
             Assert.Equal(50, (int)record["總分"]);
             var detail = student.Post(Score + "ShowExamResultDetail", "ExamRecordId", record["測驗記錄編號"])["data"];
             Assert.Equal(new[] { "正確", "錯誤" }, detail.OrderBy(d => (int)d["Qid"]).Select(d => (string)d["Result"]));
+            Assert.False((bool)Site.Student(Site.NewStudent()).Post(Score + "ShowExamResultDetail", "ExamRecordId", record["測驗記錄編號"])["valid"]);
         }
 
         [Fact]
@@ -100,6 +101,7 @@ namespace BELTENIA.Tests
 
             Assert.Equal("學生" + acct, (string)record["學生姓名"]);
             Assert.Equal(50, (int)record["總分"]);
+            Assert.Equal(2, teacher.Post("api/_TeacherViewStudentExamScore.ashx?Method=ShowExamResultDetail", "ExamRecordId", record["測驗記錄編號"])["data"].Count());
         }
 
         [Fact]
