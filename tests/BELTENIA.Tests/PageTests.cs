@@ -43,6 +43,7 @@ namespace BELTENIA.Tests
             Assert.DoesNotContain("老師您好", studentPage);
             Assert.DoesNotContain("_CreateStudent.ashx", student.Get("CreateStudent.aspx").Content.ReadAsStringAsync().Result);
             Assert.DoesNotContain("您沒有觀看此頁面的權限", teacherPage);
+            Assert.Contains("教師首頁", teacherPage);
             Assert.Contains("老師您好", teacherPage);
         }
 
