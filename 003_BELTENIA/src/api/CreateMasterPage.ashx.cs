@@ -1,3 +1,4 @@
+using BELTENIA.Enums;
 using BELTENIA.Utility;
 using Newtonsoft.Json;
 using System;
@@ -62,7 +63,7 @@ namespace BELTENIA.api
             System.Collections.Generic.List<MasterPageItem> items = new System.Collections.Generic.List<MasterPageItem>();
 
             //使用者為學生的選單列表內容
-            if (userType == 2)
+            if (userType == (int)UserIdentity.學生)
             {
                 items.Add(new MasterPageItem { url = "StudentDefault.aspx", text = "學生首頁" });
                 items.Add(new MasterPageItem { url = "PrepareExams.aspx", text = "待測驗列表" });
@@ -70,7 +71,7 @@ namespace BELTENIA.api
                 items.Add(new MasterPageItem { url = "UpdateStudentPersonalData.aspx", text = "更新學生個人資料" });
             }
             //使用者為老師的選單列表內容
-            else if (userType == 1)
+            else if (userType == (int)UserIdentity.老師)
             {
                 items.Add(new MasterPageItem { url = "TeacherDefault.aspx", text = "教師首頁" });
                 items.Add(new MasterPageItem { url = "CreateStudent.aspx", text = "新增學生" });

@@ -1,4 +1,5 @@
 using BELTENIA.DTO;
+using BELTENIA.Enums;
 using BELTENIA.Utility;
 using Newtonsoft.Json;
 using System;
@@ -101,7 +102,7 @@ namespace BELTENIA.api
 
             //新增帳號資料
             insert_sql = DB_Tool.CreateInsertSqlString<account>("account", new List<string>() { "id" });
-            param = new { Acct = Acct, Pwd = Valid_Tool.HashPwd(Pwd), UserType = 2 };
+            param = new { Acct = Acct, Pwd = Valid_Tool.HashPwd(Pwd), UserType = (int)UserIdentity.學生 };
             if (DB_Tool.Insert_Single(insert_sql, param) != 1)
             {
                 return JsonConvert.SerializeObject(new { status = false, msgTxt = "新增失敗", obj = string.Empty }, Formatting.Indented);

@@ -1,4 +1,5 @@
 using BELTENIA.DTO;
+using BELTENIA.Enums;
 using BELTENIA.Utility;
 using Newtonsoft.Json;
 using System.Web;
@@ -60,7 +61,7 @@ namespace BELTENIA.api
             _context.Session["UserType"] = a.UserType;
             _context.Session["Acct"] = a.Acct;
 
-            if (a.UserType == 2) //如果登入的是學生 要先把學生id(不是學號)存進session
+            if (a.UserType == (int)UserIdentity.學生) //如果登入的是學生 要先把學生id(不是學號)存進session
             {
                 _context.Session["SID"] = GetStuId(Acct);
             }
@@ -72,11 +73,11 @@ namespace BELTENIA.api
 
         private string GetGoToPage(int UserType)
         {
-            if (UserType == 1)
+            if (UserType == (int)UserIdentity.老師)
             {
                 return "TeacherDefault.aspx";
             }
-            else if (UserType == 2)
+            else if (UserType == (int)UserIdentity.學生)
             {
                 return "StudentDefault.aspx";
             }
