@@ -88,7 +88,6 @@ namespace BELTENIA.api
 
             #region 多筆SQL執行專用
 
-            string sql = string.Empty;
             object param = null;
             #endregion
 

@@ -163,7 +163,6 @@ namespace BELTENIA.api
             }
 
             //處理時間
-            string StartDate = string.Empty;
             DateTime CreateTime = DateTime.Now;
 
             //查詢資料庫
@@ -185,8 +184,7 @@ namespace BELTENIA.api
             }
             else
             {
-                var data = string.Empty;
-                string strJason = JsonConvert.SerializeObject(new { IsSuccess = true, ErrMsg = string.Empty, Data = data }, Formatting.Indented);
+                string strJason = JsonConvert.SerializeObject(new { IsSuccess = true, ErrMsg = string.Empty, Data = string.Empty }, Formatting.Indented);
                 return strJason;
             }
         }

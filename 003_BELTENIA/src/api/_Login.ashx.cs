@@ -38,8 +38,6 @@ namespace BELTENIA.api
             var Pwd = string.IsNullOrWhiteSpace(Request.Form["Pwd"]) ? string.Empty : Request.Form["Pwd"].ToString();
             int UserType = string.IsNullOrWhiteSpace(Request.Form["UserType"]) ? -1 : int.Parse(Request.Form["UserType"].ToString());
 
-            string ErrMsg = string.Empty;
-
             string strSql = @"select * from account where Acct = @Acct and UserType = @UserType";
 
             var p = new

@@ -120,7 +120,6 @@ namespace BELTENIA.api
 
             question_banks data = DB_Tool.Select_Single<question_banks>(strSql, p);
 
-            string ErrMsg = string.Empty;
             if (data == null)
             {
                 string strErrJason = JsonConvert.SerializeObject(new { IsSuccess = false, ErrMsg = "查無此題庫", Data = string.Empty }, Formatting.Indented);

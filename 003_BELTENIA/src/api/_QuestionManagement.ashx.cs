@@ -136,8 +136,6 @@ namespace BELTENIA.api
             }
 
             //開始新增
-            string ErrMsg = string.Empty;
-
             object p = new
             {
                 Question = Question,
@@ -171,7 +169,6 @@ namespace BELTENIA.api
 
             questions data = DB_Tool.Select_Single<questions>(strSql, p);
 
-            string ErrMsg = string.Empty;
             if (data == null)
             {
                 string strErrJason = JsonConvert.SerializeObject(new { IsSuccess = false, ErrMsg = "查無此題目", Data = string.Empty }, Formatting.Indented);
@@ -201,8 +198,6 @@ namespace BELTENIA.api
             }
 
             //開始更新
-            string ErrMsg = string.Empty;
-
             object p = new
             {
                 Question = Question,
