@@ -269,8 +269,8 @@ namespace BELTENIA.api
             strErrMsg = CheckInputData(QuestionBankName, SubjectId, Level, QuestionCount);
             if (strErrMsg != "")
             {
-                string strErrJason1 = JsonConvert.SerializeObject(new { IsSuccess = false, ErrMsg = strErrMsg, Data = string.Empty }, Formatting.Indented);
-                return strErrJason1;
+                string strErrJason = JsonConvert.SerializeObject(new { IsSuccess = false, ErrMsg = strErrMsg, Data = string.Empty }, Formatting.Indented);
+                return strErrJason;
             }
 
             //選題
